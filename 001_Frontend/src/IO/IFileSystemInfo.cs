@@ -1,0 +1,19 @@
+/*
+ * Members shared by files and directories: path, existence and hidden flag; SearchScope sets how
+ * deep a listing goes.
+ */
+namespace Frontend.IO
+{
+    public enum SearchScope
+    {
+        Current,
+        Recursive
+    }
+
+    public interface IFileSystemInfo
+    {
+        Path Path { get; }
+        bool Exists { get; }
+        bool Hidden { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Frontend.Services
+{
+    public interface IEulaLinkManager
+    {
+        string GetLink();
+    }
+}

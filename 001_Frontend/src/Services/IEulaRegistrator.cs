@@ -1,0 +1,9 @@
+namespace Frontend.Services
+{
+    public interface IEulaRegistrator
+    {
+        void SetEulaAcceptedFlag();
+        bool HasEulaAlreadyBeenAccepted();
+        void HandlePostponedEulaAcceptedFlag();
+    }
+}
