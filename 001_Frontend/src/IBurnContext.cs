@@ -20,6 +20,7 @@ namespace Frontend {
         string OnInstallComplete { get; }
         string ProductTitle { get; }
         string InstallingBundleVersion { get; }
+        bool IsUpdate { get; }
         event EventHandler<ApplyBeginEventArgs> ApplyBegin;
         event EventHandler<ApplyCompleteEventArgs> ApplyComplete;
         event EventHandler<DetectBeginEventArgs> DetectBegin;

@@ -9,12 +9,14 @@ namespace Frontend.Burn
     {
         public bool IsSilent { get; private set; }
         public bool IsFactory { get; private set; }
+        public bool IsUpdate { get; private set; }
         public string OnInstallComplete { get; private set; }
         public string ProductTitle { get; private set; }
         public string InstallingBundleVersion { get; private set; }
 
         protected override void Run()
         {
+            var exitCode = 0;
             try
             {
                 StartLoggingInstallationEvents();
@@ -22,14 +24,14 @@ namespace Frontend.Burn
 
                 var application = new System.Windows.Application();
                 InitializeCaliburn();
-                application.Run();
+                exitCode = application.Run();
             }
             catch (Exception ex)
             {
                 Engine.Log(LogLevel.Error, ex.ToString());
             }
 
-            Engine.Quit(0);
+            Engine.Quit(exitCode);
         }
 
         private void StartLoggingInstallationEvents()
@@ -74,6 +76,7 @@ namespace Frontend.Burn
             }
 
             IsFactory = cmdLine.IsFactorySwitchPresent();
+            IsUpdate = cmdLine.IsUpdateSwitchPresent();
             IsSilent = Command.Display == Display.None || Command.Display == Display.Passive || Command.Display == Display.Embedded || IsFactory;
 
             if (IsFactory)

@@ -117,5 +117,10 @@ namespace Frontend.Burn
         {
             get { return Bootstrapper.InstallingBundleVersion; }
         }
+
+        public bool IsUpdate
+        {
+            get { return Bootstrapper.IsUpdate; }
+        }
     }
 }

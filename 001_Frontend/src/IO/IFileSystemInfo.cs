@@ -6,7 +6,7 @@ namespace Frontend.IO
 {
     public enum SearchScope
     {
-        Current,
+        Top,
         Recursive
     }
 

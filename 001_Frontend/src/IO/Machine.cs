@@ -11,13 +11,13 @@ namespace Frontend.IO
     {
         public static bool Is64BitOperativeSystem()
         {
-            return Environment.Is64BitOperatingSystem;
+            return System.Environment.Is64BitOperatingSystem;
         }
 
         public static bool IsUnix()
         {
             // https://msdn.microsoft.com/en-us/library/system.environment.osversion(v=vs.110).aspx
-            var platform = (int)Environment.OSVersion.Platform;
+            var platform = (int)System.Environment.OSVersion.Platform;
             switch (platform)
             {
                 case 4: // Unix

@@ -69,6 +69,7 @@ namespace Frontend.Services
             // run before Run.
             CurrentLaunchAction = _planer.Context.GetAction();
             CurrentDisplay = _planer.Context.GetDisplay();
+            IsUpdate = _planer.Context.IsUpdate;
         }
 
         public void Stop()

@@ -1,6 +1,5 @@
 using System;
 using Frontend.Diagnostics;
-using Frontend.Domain.Exceptions;
 using Frontend.Domain.Manifest;
 using Frontend.Localization.Base;
 using Microsoft.Deployment.WindowsInstaller;

@@ -1,6 +1,5 @@
 using System;
 using Frontend.Domain;
-using Tobii.Bundle.Frontend.UI.Common.Localization;
 
 namespace Frontend.Services
 {
@@ -462,7 +461,7 @@ namespace Frontend.Services
         {
             string result;
 
-            result = Tobii.Bundle.Frontend.UI.Common.Localization.LanguageResources.ResourceManager.GetString(stringName);
+            result = Frontend.Localization.Base.LanguageResources.ResourceManager.GetString(stringName);
 
             // An empty string in the common resources also falls back, so an empty entry there
             // cannot hide a base translation.

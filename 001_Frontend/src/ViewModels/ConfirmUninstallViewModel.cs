@@ -7,6 +7,7 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Caliburn.Micro;
+using JetBrains.Annotations;
 using Frontend.Domain.Messages;
 using Frontend.Services;
 using Frontend.VisualFlow;

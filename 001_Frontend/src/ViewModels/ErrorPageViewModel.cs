@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Caliburn.Micro;
+using JetBrains.Annotations;
 using Frontend.Domain;
 using Frontend.Domain.Messages;
 using Frontend.Services;

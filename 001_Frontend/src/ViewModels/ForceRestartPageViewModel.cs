@@ -8,6 +8,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Caliburn.Micro;
+using JetBrains.Annotations;
 using Frontend.Domain;
 using Frontend.Domain.Messages;
 using Frontend.Services;

@@ -8,6 +8,7 @@ using Frontend.Extensions;
 using Frontend.Services;
 using Frontend.VisualFlow;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
+using LogLevel = Frontend.Diagnostics.LogLevel;
 
 namespace Frontend.ViewModels
 {

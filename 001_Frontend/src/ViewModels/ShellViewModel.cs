@@ -9,6 +9,7 @@ using Frontend.Domain.Messages;
 using Frontend.Services;
 using Frontend.VisualFlow;
 using Tobii.Tech.NETCommon.Logging.Statistics;
+using Action = System.Action;
 
 namespace Frontend.ViewModels
 {

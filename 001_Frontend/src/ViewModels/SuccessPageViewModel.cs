@@ -54,7 +54,7 @@ namespace Frontend.ViewModels
             // goes to the post-install page, which finishes and hides the window.
             var state = _orchestrator.CurrentInstallerGuideAction == InstallerGuideActions.Uninstall || _orchestrator.CurrentInstallerGuideAction == InstallerGuideActions.Update
                 ? VisualFlow.StateTransition.Quit 
-                : VisualFlow.StateTransition.AfterInstall;
+                : VisualFlow.StateTransition.Next;
             _events.PublishOnUIThread(new ChangePageMessage(state));
         }
     }

@@ -7,7 +7,7 @@ namespace Frontend.VisualFlow
     /// <summary>
     /// Contains all data associated with a transition from one state to another.
     /// </summary>
-    public class FlowTransitionData
+    public struct FlowTransitionData
     {
         /// <summary>
         /// Transition type (Next, Previous, Cancel etc).

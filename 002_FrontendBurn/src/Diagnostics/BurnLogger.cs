@@ -21,9 +21,9 @@ namespace Frontend.Burn.Diagnostics
         {
             switch (level)
             {
-                case Frontend.Diagnostics.LogLevel.Critical: return LogLevel.Error;
+                case Frontend.Diagnostics.LogLevel.Error: return LogLevel.Error;
                 case Frontend.Diagnostics.LogLevel.Debug: return LogLevel.Debug;
-                case Frontend.Diagnostics.LogLevel.Status: return LogLevel.Standard;
+                case Frontend.Diagnostics.LogLevel.Information: return LogLevel.Standard;
                 case Frontend.Diagnostics.LogLevel.Verbose: return LogLevel.Verbose;
                 default: throw new NotSupportedException("Unknown log level.");
             }

@@ -19,7 +19,7 @@ namespace Frontend.Domain.Messages
             Args = new KeyValuePair<string, object>[] { };
         }
 
-        public ChangePageMessage(StateTransition transition, KeyValuePair<string, object>[] args)
+        public ChangePageMessage(StateTransition transition, params KeyValuePair<string, object>[] args)
         {
             Transition = transition;
             // The array is stored as given, so a null passed here stays null.
