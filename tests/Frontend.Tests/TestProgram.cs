@@ -129,8 +129,8 @@ namespace Frontend.Tests
 
         public void Dispose()
         {
-            Kernel.Dispose();
             _uiThread.Dispose();
+            Kernel.Dispose();
         }
 
         private sealed class MessageRecorder : IHandle<object>
@@ -247,6 +247,13 @@ namespace Frontend.Tests
         public void ExecuteOnLayoutUpdated(object view, Action<object> handler) => _views.ExecuteOnLayoutUpdated(view, handler);
         public System.Action GetViewCloseAction(object viewModel, ICollection<object> views, bool? dialogResult) => _views.GetViewCloseAction(viewModel, views, dialogResult);
 
-        public void Dispose() => _work.CompleteAdding();
+        /// <summary>
+        /// Lets the work already queued finish.
+        /// </summary>
+        public void Dispose()
+        {
+            _work.CompleteAdding();
+            _thread.Join(TimeSpan.FromSeconds(5));
+        }
     }
 }
