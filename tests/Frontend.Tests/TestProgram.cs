@@ -88,12 +88,13 @@ namespace Frontend.Tests
         /// Starts the wizard as Bootstrapper.OnStartup does: the shell is shown for a full display,
         /// and each page it activates gets a view attached, as Caliburn's binder does.
         /// </summary>
-        public ShellViewModel Start()
+        public ShellViewModel Shell => (ShellViewModel)Get<IShell>();
+
+        public void Start()
         {
-            ShellViewModel shell = null;
             if (Get<IBurnOrchestrator>().CurrentDisplay == Display.Full)
             {
-                shell = (ShellViewModel)Get<IShell>();
+                var shell = Shell;
                 shell.PropertyChanged += (s, e) =>
                 {
                     if (e.PropertyName == nameof(shell.ActiveItem) && shell.ActiveItem is IViewAware page)
@@ -104,7 +105,15 @@ namespace Frontend.Tests
                 Execute.OnUIThread(() => ((IActivate)shell).Activate());
             }
             Get<IBurnOrchestrator>().Run();
-            return shell;
+        }
+
+        /// <summary>
+        /// Waits for the page, then presses one of its buttons on the UI thread, as a click does.
+        /// </summary>
+        public void Press<TPage>(Action<TPage> button)
+        {
+            WaitUntil(() => Shell.ActiveItem is TPage);
+            Execute.OnUIThread(() => button((TPage)Shell.ActiveItem));
         }
 
         public void WaitUntil(Func<bool> condition)
