@@ -38,6 +38,7 @@ namespace Frontend
         private readonly IKernel _kernel;
         private IStatisticsRecorder _statisticsRecorder;
         private Mutex _mutex;
+        private bool _ownsMutex;
         private SingleInstanceGuard _singleInstanceGuard;
 
         /// <summary>
@@ -166,9 +167,9 @@ namespace Frontend
             // The Global prefix makes the mutex visible across all sessions on the machine, not
             // only the current one.
             var mutexName = string.Format(CultureInfo.InvariantCulture, "Global\\{{{0}}}", "{737B4AD1-3385-41D7-B0B0-3C3CAE341EF9}");
-            // Passing true requests initial ownership, so this thread holds the lock until
-            // ReleaseMutex.
-            this._mutex = new Mutex(true, mutexName);
+            // Passing true requests initial ownership, which is granted only when this call creates
+            // the mutex; then this thread holds the lock until ReleaseMutex.
+            this._mutex = new Mutex(true, mutexName, out _ownsMutex);
 
             // set up the mutex access control to allow other users to check it
             var accessRule = new MutexAccessRule(identity: new SecurityIdentifier(WellKnownSidType.WorldSid, null),
@@ -187,8 +188,8 @@ namespace Frontend
                 _kernel.Dispose();
             }
 
-            // ReleaseMutex has to be called on the thread that holds the mutex.
-            Execute.OnUIThreadAsync(() => { _mutex.ReleaseMutex(); });
+            // ReleaseMutex has to be called on the thread that holds the mutex, and only if it does.
+            Execute.OnUIThreadAsync(() => { if (_ownsMutex) { _mutex.ReleaseMutex(); } });
 
             // It does not matter much when we dispose the _singleInstanceGuard, only that we do it after the services have shut down.
             Execute.OnUIThreadAsync(() => { _singleInstanceGuard.Dispose(); });
@@ -276,13 +277,12 @@ namespace Frontend
                 throw new InvalidOperationException("TryRegisterNewInstance may only be called once on a SingleInstanceGuard.");
             }
 
-            // Opening and creating are separate steps, so two copies starting at the same moment
-            // can both find no event here.
-            var eventCreatedNew = !EventWaitHandle.TryOpenExisting(_appInstanceCode, out _eventWaitHandle);
+            // Opening and creating are one step, so of two copies starting at the same moment only
+            // one creates the event.
+            _eventWaitHandle = new EventWaitHandle(initialState: false, mode: EventResetMode.AutoReset, name: _appInstanceCode, createdNew: out var eventCreatedNew);
 
             if (eventCreatedNew)
             {
-                _eventWaitHandle = new EventWaitHandle(initialState: false, mode: EventResetMode.AutoReset, name: _appInstanceCode);
                 // Background thread, so a listener still blocked in WaitOne does not keep the
                 // process alive.
                 _listenForInterprocessSignalsThread = new Thread(ListenForInterprocessSignalsThreadProc) { IsBackground = true };

@@ -29,6 +29,7 @@ namespace Frontend.Burn
             catch (Exception ex)
             {
                 Engine.Log(LogLevel.Error, ex.ToString());
+                exitCode = ex.HResult;
             }
 
             Engine.Quit(exitCode);

@@ -116,6 +116,11 @@ namespace Frontend.Tests
             Execute.OnUIThread(() => button((TPage)Shell.ActiveItem));
         }
 
+        /// <summary>
+        /// Ticks the license box and presses Next, as the user does.
+        /// </summary>
+        public void AgreeToLicense() => Press<LicenseAgreementPageViewModel>(page => { page.Agree = true; page.NextButton(); });
+
         public void WaitUntil(Func<bool> condition)
         {
             Assert.True(SpinWait.SpinUntil(() => _uiThread.Error != null || condition(), Timeout), "timed out");

@@ -20,6 +20,9 @@ namespace Frontend.Tests
             using (var program = new TestProgram())
             {
                 program.Start();
+                program.Press<LicenseAgreementPageViewModel>(page => page.NextButton());
+                Assert.Equal(new[] { "START", "LICENSE" }, program.States);
+                program.AgreeToLicense();
                 program.Press<SuccessPageViewModel>(page => page.EndInstallationButton());
 
                 Assert.Equal(0, program.WaitForQuit());
@@ -35,6 +38,7 @@ namespace Frontend.Tests
             using (var program = new TestProgram(engine => engine.PresentPackages.Add("Drivers")))
             {
                 program.Start();
+                program.AgreeToLicense();
                 program.Press<SuccessPageViewModel>(page => page.EndInstallationButton());
 
                 Assert.Equal(0, program.WaitForQuit());
@@ -96,6 +100,7 @@ namespace Frontend.Tests
             }))
             {
                 program.Start();
+                program.AgreeToLicense();
                 program.WaitUntil(() => program.States.LastOrDefault() == lastState);
 
                 Assert.Equal(new[] { "START", "LICENSE", "INSTALLING", lastState }, program.States);
@@ -119,6 +124,7 @@ namespace Frontend.Tests
             using (var program = new TestProgram(engine => engine.ApplyRestart = restart))
             {
                 program.Start();
+                program.AgreeToLicense();
                 program.WaitUntil(() => program.States.LastOrDefault() == lastState);
 
                 Assert.IsType(page, program.Shell.ActiveItem);
@@ -168,6 +174,7 @@ namespace Frontend.Tests
                 close.CanExecuteChanged += (s, e) => closeable.Add(close.CanExecute(null));
 
                 program.Start();
+                program.AgreeToLicense();
                 program.WaitUntil(() => program.Shell.ActiveItem is ErrorPageViewModel);
 
                 Assert.Equal(new[]

@@ -46,7 +46,10 @@ namespace Frontend.Services
             Version registryEulaVersion = null;
             try
             {
-                registryEulaVersion = new Version(Registry.LocalMachine.CreateSubKey(eulaFlagRegistryPath).GetValue(eulaAcceptedRegistryValue).ToString());
+                using (var eulaFlagKey = Registry.LocalMachine.OpenSubKey(eulaFlagRegistryPath))
+                {
+                    registryEulaVersion = new Version(eulaFlagKey.GetValue(eulaAcceptedRegistryValue).ToString());
+                }
             }
             catch (Exception e)
             {
@@ -55,7 +58,7 @@ namespace Frontend.Services
                     eulaFlagRegistryPath,
                     eulaAcceptedRegistryValue
                     ));
-                _logger.Write(LogLevel.Verbose, "This is absolutely OK to get an exception at this point since the installer UI have no rights to create new registry keys.");
+                _logger.Write(LogLevel.Verbose, "This is absolutely OK to get an exception at this point since there is no such key or value until the EULA is accepted.");
                 _logger.Write(LogLevel.Verbose, "Exception information: " + e.ToString());
             }
             if (registryEulaVersion == null)
@@ -93,7 +96,10 @@ namespace Frontend.Services
                 }
                 try
                 {
-                    Registry.LocalMachine.CreateSubKey(eulaFlagRegistryPath).SetValue(eulaAcceptedRegistryValue, installingEulaVersion.ToString(), RegistryValueKind.String);
+                    using (var eulaFlagKey = Registry.LocalMachine.CreateSubKey(eulaFlagRegistryPath))
+                    {
+                        eulaFlagKey.SetValue(eulaAcceptedRegistryValue, installingEulaVersion.ToString(), RegistryValueKind.String);
+                    }
                 }
                 catch (Exception e)
                 {

@@ -75,9 +75,12 @@ namespace Frontend.ViewModels
 
             _appOrchestrator.ActivateMainWindow();
 
-            // Moves on as soon as the view is attached, so the page can pass by without the user
-            // agreeing; NextButton is the path that checks Agree.
-            _events.PublishOnUIThread(new ChangePageMessage(GetNextPageTransition()));
+            // Moves on when the view is attached only if the user has already agreed, as NextButton
+            // does.
+            if (Agree)
+            {
+                _events.PublishOnUIThread(new ChangePageMessage(GetNextPageTransition()));
+            }
         }
 
         public void PrivacyPolicyButton()
