@@ -11,6 +11,7 @@ using System.Globalization;
 using System.Runtime.CompilerServices;
 using Ninject;
 using Frontend.Services;
+using Frontend.Helpers;
 using Caliburn.Micro;
 using Frontend.ViewModels;
 using Frontend.Views;
@@ -129,12 +130,12 @@ namespace Frontend
 
             Application.DispatcherUnhandledException += (sender, ex) =>
             {
-                _statisticsRecorder.Record("errors.crash");
+                _statisticsRecorder.Record(StatisticsKeys.InstallerCrashed);
             };
 
             AppDomain.CurrentDomain.UnhandledException += (sender, ex) =>
             {
-                _statisticsRecorder.Record("errors.crash");
+                _statisticsRecorder.Record(StatisticsKeys.InstallerCrashed);
             };
         }
 

@@ -30,8 +30,8 @@ namespace Frontend.Helpers
         {
             using (var reg = Registry.LocalMachine.OpenSubKey(SupportLinkPath))
             {
-                var supportLink = reg?.GetValue("FaqLink");
-                return supportLink is string ? Convert.ToString(supportLink) : DefaultFaqLink;
+                var faqLink = reg?.GetValue("FaqLink");
+                return faqLink is string ? Convert.ToString(faqLink) : DefaultFaqLink;
             }
         }
     }

@@ -5,6 +5,7 @@ using Caliburn.Micro;
 using Frontend.Diagnostics;
 using Frontend.Domain;
 using Frontend.Domain.Messages;
+using Frontend.Helpers;
 using Frontend.Services;
 using Frontend.VisualFlow;
 using Tobii.Tech.NETCommon.Logging.Statistics;
@@ -124,7 +125,7 @@ namespace Frontend.ViewModels
                 // the wizard keeps moving.
                 default:
                     _logger.Error($"{nameof(LicenseAgreementPageViewModel)} is activated while in {_burnOrchestrator.CurrentInstallerGuideAction} guide action state");
-                    _statisticsRecorder.Record("errors.license.incorrectstate", _burnOrchestrator.CurrentInstallerGuideAction);
+                    _statisticsRecorder.Record(StatisticsKeys.LicensePageWhileInIncorrectStateError, _burnOrchestrator.CurrentInstallerGuideAction);
                     return StateTransition.Next;
             }
         }

@@ -6,6 +6,7 @@ using Caliburn.Micro;
 using Frontend.Diagnostics;
 using Frontend.Domain;
 using Frontend.Domain.Messages;
+using Frontend.Helpers;
 using Frontend.Services;
 using Frontend.VisualFlow;
 using Tobii.Tech.NETCommon.Logging.Statistics;
@@ -351,7 +352,7 @@ namespace Frontend.ViewModels
             if (flowState == null || flowState.ViewType == null)
             {
                 _logger.Error("Page {0} not found. Transition skipped.", message.StateId);
-                _statisticsRecorder.Record("errors.shell.pagenotfound", message.StateId);
+                _statisticsRecorder.Record(StatisticsKeys.PageNotFoundError, message.StateId);
                 return;
             }
 
