@@ -50,7 +50,7 @@ namespace Frontend.Services
                 frontendLocation = "";
             }
             var eulaFileNameWithLanguageTag = string.Format(_burnContext.EulaFileName, eulaLanguageTag);
-            var eulaLink = Path.Combine(frontendLocation, eulaFileNameWithLanguageTag.ToString());
+            var eulaLink = Path.Combine(frontendLocation, eulaFileNameWithLanguageTag);
             if (!File.Exists(eulaLink))
             {
                 // try next one

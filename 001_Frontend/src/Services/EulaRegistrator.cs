@@ -98,7 +98,7 @@ namespace Frontend.Services
                 {
                     using (var eulaFlagKey = Registry.LocalMachine.CreateSubKey(eulaFlagRegistryPath))
                     {
-                        eulaFlagKey.SetValue(eulaAcceptedRegistryValue, installingEulaVersion.ToString(), RegistryValueKind.String);
+                        eulaFlagKey.SetValue(eulaAcceptedRegistryValue, installingEulaVersion, RegistryValueKind.String);
                     }
                 }
                 catch (Exception e)
